@@ -170,10 +170,9 @@ static class Instalacion
 
     static void Atajo(string lnk, string target, string args, string dir, string icon)
     {
-        // Shortcuts go through the WScript.Shell COM object, used by late binding via dynamic, so
-        // no interop assembly is needed.
-        var t = Type.GetTypeFromProgID("WScript.Shell");
-        dynamic shell = Activator.CreateInstance(t);
+        // Shortcuts go through the WScript.Shell COM object, created by its ProgID and used by late
+        // binding via dynamic, so no interop assembly is needed.
+        dynamic shell = Microsoft.VisualBasic.Interaction.CreateObject("WScript.Shell");
         dynamic sc = shell.CreateShortcut(lnk);
         sc.TargetPath = target;
         sc.Arguments = args;
