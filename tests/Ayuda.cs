@@ -17,7 +17,7 @@ static class Ayuda
         return dir;
     }
 
-    // The current folder is home too, as Mono puts the Start-menu folder there.
+    // The current folder is home too, as Mono puts the Start-menu folder there; cmd.exe is found here.
     public static int Ejecutar(string home, string exe, string argumentos, out string salida)
     {
         var info = new ProcessStartInfo("mono", "\"" + exe + "\" " + argumentos)
@@ -27,6 +27,7 @@ static class Ayuda
         };
         info.EnvironmentVariables["HOME"] = home;
         info.EnvironmentVariables["MONO_IOMAP"] = "all";
+        info.EnvironmentVariables["PATH"] = Carpeta + ":" + Environment.GetEnvironmentVariable("PATH");
         var texto = new StringBuilder();
         using (var p = new Process { StartInfo = info })
         {

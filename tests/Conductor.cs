@@ -27,11 +27,11 @@ static class Conductor
         var asistente = (Form)Activator.CreateInstance(Type.GetType("Asistente, Instalar_FletesDelMasAlla", true), args[0]);
         asistente.Show();
         Clic(asistente, "Siguiente >");
-        Assert.Equal("Términos y condiciones", Buscar(asistente, "Términos y condiciones").Text);
+        Assert.NotNull(Buscar(asistente, "Términos y condiciones"));
         Assert.False(Buscar(asistente, "Siguiente >").Enabled);
         Clic(asistente, "Acepto los términos y condiciones");
         Clic(asistente, "Siguiente >");
-        Assert.Equal(args[0], Buscar(asistente, args[0]).Text);
+        Assert.NotNull(Buscar(asistente, args[0]));
         Clic(asistente, "Siguiente >");
         Clic(asistente, "Instalar");
         Clic(asistente, "Abrir Fletes del Más Allá ahora");

@@ -12,7 +12,7 @@ internal static class Desinstalador
         // kept.
         try
         {
-            dynamic s = Activator.CreateInstance(Type.GetTypeFromProgID("WScript.Shell"));
+            dynamic s = Microsoft.VisualBasic.Interaction.CreateObject("WScript.Shell");
             return Path.GetFullPath((string)s.CreateShortcut(lnk).TargetPath);
         }
         catch { return ""; }
