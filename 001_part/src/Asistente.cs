@@ -56,9 +56,11 @@ internal class Asistente : Form
                     {
                         // The stream is copied to memory because Image.FromStream needs its stream
                         // alive for the image's whole life, and the zip entry stream is disposed
-                        // at the end of this block.
+                        // at the end of this block; it is rewound after the copy so the image is
+                        // read from its first byte.
                         var ms = new MemoryStream();
                         s.CopyTo(ms);
+                        ms.Position = 0;
                         banner.Image = Image.FromStream(ms);
                     }
                 }
