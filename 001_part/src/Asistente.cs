@@ -283,7 +283,7 @@ internal class Asistente : Form
             string destino = path.Text;
             bool desk = optDesk.Checked;
             bool start = optStart.Checked;
-            bool logs = true;
+            bool registro = true;
             // Install runs on the UI thread, so each progress report pumps messages with DoEvents
             // to repaint the bar and label; the value is clamped to 0..100 because ProgressBar
             // throws outside its Minimum/Maximum.
@@ -293,7 +293,7 @@ internal class Asistente : Form
                 status.Text = t;
                 Application.DoEvents();
             };
-            Instalacion.Instalar(destino, desk, start, logs, progreso);
+            Instalacion.Instalar(destino, desk, start, registro, progreso);
             // The final hint follows the desktop shortcut choice, falling back to the Start menu
             // or install folder.
             doneText.Text = "Fletes del Más Allá quedó instalado en:\n" + path.Text

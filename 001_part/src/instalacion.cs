@@ -70,17 +70,17 @@ static class Instalacion
             byte[] buf = new byte[1024 * 1024];
             foreach (var e in z.Entries)
             {
-                string out0 = Path.Combine(dest, e.FullName);
+                string ruta = Path.Combine(dest, e.FullName);
                 // Entries with an empty Name are folder entries: they only create the folder and
                 // are neither copied nor listed.
-                if (e.Name == "") { Directory.CreateDirectory(out0); continue; }
-                Directory.CreateDirectory(Path.GetDirectoryName(out0));
+                if (e.Name == "") { Directory.CreateDirectory(ruta); continue; }
+                Directory.CreateDirectory(Path.GetDirectoryName(ruta));
                 Archivos.Add(e.FullName);
-                using (Stream inS = e.Open())
-                using (FileStream f = File.Create(out0))
+                using (Stream entrada = e.Open())
+                using (FileStream f = File.Create(ruta))
                 {
                     int n;
-                    while ((n = inS.Read(buf, 0, buf.Length)) > 0)
+                    while ((n = entrada.Read(buf, 0, buf.Length)) > 0)
                     {
                         f.Write(buf, 0, n);
                         hecho += n;
@@ -139,14 +139,14 @@ static class Instalacion
         string terminos = Info()["terminos"];
         if (terminos != "")
         {
-            string trm = Path.Combine(Environment.GetFolderPath(
+            string carpeta = Path.Combine(Environment.GetFolderPath(
                 Environment.SpecialFolder.ApplicationData), "Godot\\app_userdata", Programa.App);
-            string ajustes = Path.Combine(trm, "ajustes.cfg");
+            string ajustes = Path.Combine(carpeta, "ajustes.cfg");
             string linea = "terminos=\"" + terminos + "\"";
             string txt;
             if (!File.Exists(ajustes))
             {
-                Directory.CreateDirectory(trm);
+                Directory.CreateDirectory(carpeta);
                 txt = "[ajustes]\n\n" + linea + "\n";
             }
             else
