@@ -25,8 +25,7 @@ internal class Asistente : Form
 
     public Asistente(string dest)
     {
-        var info = Instalacion.Info();
-        version = info["version"];
+        version = Instalacion.Info()["version"];
         Text = "Instalar Fletes del Más Allá";
         ClientSize = new Size(720, 480);
         FormBorderStyle = FormBorderStyle.FixedDialog;
@@ -315,7 +314,7 @@ internal class Asistente : Form
     {
         Directory.CreateDirectory(dir);
         Show();
-        for (int i = 0; i < 6; i++)
+        for (int i = 0; i < pages.Length; i++)
         {
             if (i == 1)
             {

@@ -95,7 +95,7 @@ static class Instalacion
         // itself is not part of it.
         File.WriteAllLines(Path.Combine(dest, "archivos.txt"), Archivos.ToArray());
 
-        string exe = Path.Combine(dest, "FletesDelMasAlla.exe");
+        string exe = Path.Combine(dest, Programa.Exe);
         string ico = Path.Combine(dest, "fletes.ico");
 
         if (desk)
@@ -108,7 +108,7 @@ static class Instalacion
         {
             progress(90, "Agregándolo al menú Inicio…");
             string dir = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Programs),
-                "Fletes del Más Allá");
+                Programa.App);
             Directory.CreateDirectory(dir);
             Atajo(Path.Combine(dir, "Fletes del Más Allá.lnk"), exe, "", dest, ico);
             Atajo(Path.Combine(dir, "Desinstalar Fletes del Más Allá.lnk"),
