@@ -5,7 +5,7 @@ using Xunit;
 
 public class PruebasInstalador
 {
-    // As in 001_part/paquete/version.txt.
+    // As in Instalar_FletesDelMasAlla/paquete/version.txt.
     const string Version = "0.1.0", Terminos = "terminos=\"beta-2026-1\"";
     static readonly string[] DelPaquete = { "Desinstalar.exe", "FletesDelMasAlla.exe", "TERMINOS_BETA.txt", "version.txt", "WScript.dll" };
 
