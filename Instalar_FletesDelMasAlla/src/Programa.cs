@@ -18,7 +18,7 @@ static class Programa
     [STAThread]
     static int Main(string[] args)
     {
-        // Uso: Instalar_....exe  /silencioso [/destino:C:\ruta] [/capturas:ASISTENTE|INSTALADO]
+        // Uso: Instalar_....exe  /silencioso [/destino:C:\ruta] [/capturas:C:\carpeta]
         var opts = new Dictionary<string, string>();
         foreach (var a in args)
         {
